@@ -1,0 +1,152 @@
+using UnityEngine;
+using System;
+using System.Net;
+using System.Collections.Generic;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Security.Cryptography;
+
+public class WebSocketServer : MonoBehaviour
+{
+	
+	TcpListener server = null;
+	NetworkStream stream = null;
+	Thread oThread;
+	
+	public static string ByteArrayToString(byte[] ba)
+	{
+		StringBuilder hex = new StringBuilder(ba.Length * 2);
+		foreach (byte b in ba)
+			hex.AppendFormat("{0:x2}", b);
+		return hex.ToString();
+	}
+	
+	private List<byte[]> decodeWebsocketFrame(byte[] bytes)
+	{
+		List<byte[]> results = new List<byte[]>();
+		int ix = 0;
+		// Each frame is read as a 2-byte header plus a 4-byte mask. Decoding stops once 6 or fewer
+		// bytes remain.
+		while (ix + 6 < bytes.Length) {
+			// Removes the mask bit. For example, 0x85 gives 5 payload bytes. A negative result or
+			// an overrun ends decoding.
+			int length = bytes [ix + 1] - 0x80;
+			if (length < 0 || length > bytes.Length - (ix + 6)) {
+				break;
+			}
+			byte[] mask = new byte[] { bytes [ix + 2], bytes [ix + 3], bytes [ix + 4], bytes [ix + 5] };
+			byte[] decoded = new byte[length];
+			for (int i = 0; i < length; i++) {
+				int j = ix + 6 + i;
+				// The masking key repeats every 4 bytes.
+				decoded [i] = (byte) (bytes [j] ^ mask [i % 4]);
+			}
+
+			ix = ix + 6 + length;
+			results.Add(decoded);
+		}
+		return results;
+	}
+	
+	private void Server() {
+		try {
+			server = new TcpListener(IPAddress.Parse("127.0.0.1"), 1337);
+			server.Start();
+			Debug.Log("Start server: 127.0.0.1:1337");
+			
+			// Only one client is served at a time. The next accept waits until handleClient
+			// returns.
+			while (true) {
+				handleClient();
+			}
+		} catch (Exception e) {
+			Debug.Log("Exception: " + e);
+		}
+	}
+	
+	private void sendData(byte[] data) {
+		byte[] dataframe = new byte[2 + 4 + data.Length];
+		dataframe[0] = (byte) 0x82;
+		// The length has to fit in the single length byte. The zero mask leaves the payload
+		// unchanged.
+		dataframe[1] = (byte) (0x80 + data.Length);
+		dataframe[2] = 0x00;
+		dataframe[3] = 0x00;
+		dataframe[4] = 0x00;
+		dataframe[5] = 0x00;
+		for(int i = 0; i < data.Length; i++) {
+			dataframe[6 + i] = data[i];
+		}
+		
+		stream.Write(dataframe, 0 , dataframe.Length);
+	}
+	
+	private void handleClient() {
+		TcpClient client = server.AcceptTcpClient();
+		
+		Debug.Log("Client connected: ");
+		stream = client.GetStream();
+		
+		while (true) {
+			// Busy-waits for data, and leaves when OnApplicationQuit requests an abort.
+			while (!stream.DataAvailable) {
+				if(Thread.CurrentThread.ThreadState == System.Threading.ThreadState.AbortRequested) {
+					Debug.Log("End Thread!");
+					return;
+				}
+			}
+			
+			// One read takes whatever is buffered, so it may contain several frames.
+			byte[] bytes = new byte[client.Available];
+			
+			stream.Read(bytes, 0, bytes.Length);
+			Debug.Log("bytes["+bytes.Length+"]="+ByteArrayToString(bytes));
+			String data = Encoding.UTF8.GetString(bytes);
+			
+			// 0x88 is a close frame.
+			if (bytes[0] == 0x88) {
+				Debug.Log("End Client loop");
+				break;
+			} else if(new Regex("^GET").IsMatch(data)) {
+				Byte[] response = Encoding.UTF8.GetBytes("HTTP/1.1 101 Switching Protocols" + Environment.NewLine
+				                                         + "Connection: Upgrade" + Environment.NewLine
+				                                         + "Upgrade: websocket" + Environment.NewLine
+				                                         + "Sec-WebSocket-Accept: " + Convert.ToBase64String(
+					SHA1.Create().ComputeHash(
+						Encoding.UTF8.GetBytes(
+							new Regex("Sec-WebSocket-Key: (.*)").Match(data).Groups[1].Value.Trim() + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11"
+						)
+					)
+				) + Environment.NewLine
+				                                         + Environment.NewLine);
+				
+				stream.Write(response, 0, response.Length);
+				Debug.Log("GET: "+data);
+			} else if(bytes[0] == 0x81 || bytes[0] == 0x82) {
+				List<byte[]> msgs = null;
+				msgs = decodeWebsocketFrame(bytes);
+				Debug.Log("Messages: " + msgs.Count);
+				foreach (byte[] msg in msgs) {
+					Debug.Log("Message: " + ByteArrayToString(msg));
+				}
+				sendData(new byte[]{1,2,3,4});
+			}
+		}
+		
+		stream.Close();
+		client.Close();
+		
+	}
+	
+	void Start () {
+		oThread = new Thread( new ThreadStart(Server));
+		oThread.Start();
+	}
+	
+	void OnApplicationQuit() {
+		server.Stop();
+		oThread.Abort();
+	}
+}

@@ -1,0 +1,30 @@
+using UnityEngine;using Boo.Lang.Runtime;using System;[Serializable]
+public class ScreenLayout : MonoBehaviour
+{
+	/// <summary>
+	/// Turns 0 to 1 screen fractions into pixels. For example, (0.02, 0.1) on a 1920x1080 screen
+	/// gives (38.4, 108).
+	/// </summary>
+	static public Vector2 NormalViewPos (Vector2 pos)
+	{
+		Vector2 vec;
+		vec = new Vector2(pos.x * Screen.width, pos.y * Screen.height);
+		
+		return vec;
+	}
+	
+	
+	/// <summary>
+	/// Scales a rect laid out for 640x480 to the current screen. On 1280x960, (400,40,160,20)
+	/// becomes (800,80,320,40).
+	/// </summary>
+	static public Rect QuakeRect (float left, float top, float width, float height)
+	{
+		float scaleAxis1 = Screen.width / 640f;
+		float scaleAxis2 = Screen.height / 480f;
+		
+		return new Rect(left * scaleAxis1, top * scaleAxis2, width * scaleAxis1, height * scaleAxis2);
+	}
+	
+	
+}
