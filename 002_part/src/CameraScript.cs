@@ -357,7 +357,7 @@ public class CameraScript : MonoBehaviour {
 	/// <summary>
 	/// Creates the rig objects and reads initialFOV. It must run before Start or Update use them.
 	/// </summary>
-	public virtual void Main () {
+	public virtual void Awake () {
 		initialFOV = camera.fieldOfView;
 		tempFollow = new GameObject();
 		follower = tempFollow.transform;
