@@ -16,12 +16,12 @@ using Xunit;
 public class Play : IDisposable
 {
 	readonly StringWriter log = new StringWriter();
-	// How many WebSocket servers have been started; each says whether it listens or failed.
-	public int servers = 1;
+	readonly TextWriter output;
 
 	public Play (Action beforeFirstFrame = null)
 	{
-		Console.SetOut(TextWriter.Synchronized(log));
+		output = TextWriter.Synchronized(log);
+		Console.SetOut(output);
 		Input.axes.Clear();
 		Screen.lockCursor = false;
 		Time.timeScale = 1;
@@ -30,7 +30,8 @@ public class Play : IDisposable
 		Engine.Frame(0.02f);
 	}
 
-	public string Log { get { return log.ToString(); } }
+	// The server's thread logs too; the synchronized writer locks on itself.
+	public string Log { get { lock (output) return log.ToString(); } }
 
 	public bool Step (int frames = 1)
 	{
@@ -47,12 +48,14 @@ public class Play : IDisposable
 	public void WaitFor (string pattern, int count = 1)
 	{
 		Stopwatch watch = Stopwatch.StartNew();
-		while (Regex.Matches(Log, pattern).Count < count && watch.ElapsedMilliseconds < 10000) Thread.Sleep(10);
+		while (Regex.Matches(Log, pattern, RegexOptions.Multiline).Count < count && watch.ElapsedMilliseconds < 10000) Thread.Sleep(10);
+		if (watch.ElapsedMilliseconds >= 10000) System.IO.File.WriteAllText("/tmp/tl/" + DateTime.Now.Ticks + ".txt", pattern + "\n" + Environment.StackTrace + "\n" + Log);
 	}
 
 	public void Dispose ()
 	{
-		WaitFor("Start server|Exception:", servers);
+		// The server's thread has to be listening, or have failed, before a quit can stop it.
+		WaitFor("^(Start server|Exception: )");
 		Application.Quit();
 		Engine.Frame(0.02f);
 	}
