@@ -26,11 +26,7 @@ static class Program
 				Console.WriteLine("Error: " + e.Message);
 			}
 		}
-		if (running)
-		{
-			Application.Quit();
-			Engine.Frame(FrameTime);
-		}
+		if (running) Command("quit");
 		// The process ends with the program, as a player's does, its threads with it.
 		Environment.Exit(0);
 	}
