@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
@@ -47,9 +48,26 @@ public class Play : IDisposable
 
 	public void WaitFor (string pattern, int count = 1)
 	{
+		Until(() => Regex.Matches(Log, pattern, RegexOptions.Multiline).Count >= count);
+	}
+
+	static void Until (Func<bool> done)
+	{
 		Stopwatch watch = Stopwatch.StartNew();
-		while (Regex.Matches(Log, pattern, RegexOptions.Multiline).Count < count && watch.ElapsedMilliseconds < 10000) Thread.Sleep(10);
-		if (watch.ElapsedMilliseconds >= 10000) System.IO.File.WriteAllText("/tmp/tl/" + DateTime.Now.Ticks + ".txt", pattern + "\n" + Environment.StackTrace + "\n" + Log);
+		while (!done() && watch.ElapsedMilliseconds < 10000) Thread.Sleep(10);
+	}
+
+	static bool PortFree ()
+	{
+		try
+		{
+			new TcpClient("127.0.0.1", 1337).Close();
+			return false;
+		}
+		catch (SocketException)
+		{
+			return true;
+		}
 	}
 
 	public void Dispose ()
@@ -58,5 +76,7 @@ public class Play : IDisposable
 		WaitFor("^(Start server|Exception: )");
 		Application.Quit();
 		Engine.Frame(0.02f);
+		// Mono closes the listener on the server thread's time; the next test needs the port.
+		Until(PortFree);
 	}
 }
