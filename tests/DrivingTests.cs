@@ -172,6 +172,7 @@ public class DrivingTests
 			Assert.True(script.handbrake && script.drivingmode == DrivingMode.NoControl);
 			Assert.True(player.activeSelf);
 			Assert.Equal(new Vector3(10, 1, 12), player.transform.position);
+			Assert.Equal(90, player.transform.eulerAngles.y, 3);
 			Assert.Equal(90, ((MouseMovement)player.GetComponent(typeof(MouseMovement))).yRotation, 3);
 			Assert.Null(Play.Get<HUDScript>("/GameLogic/HUD").target);
 			Assert.NotNull(GameObject.Find("/Player/CamPos/PlayerCamera"));
@@ -210,12 +211,14 @@ public class DrivingTests
 			Press(play, "Camera Mode", 1);
 			Assert.False(camera.mode);
 
-			Press(play, "Camera Pos", 2);
+			Press(play, "Camera Pos", 60);
 			Assert.Same(car.transform, camera.transform.parent);
 			Assert.Equal(0.01f, camera.camera.nearClipPlane);
 			Assert.Equal(Vehicle(car).camForward, camera.transform.localPosition);
-			Press(play, "Fire2", 2);
+			Assert.True(Vector3.Dot(camera.transform.forward, car.transform.forward) > 0.9f);
+			Press(play, "Fire2", 60);
 			Assert.Equal(Vehicle(car).camBack, camera.transform.localPosition);
+			Assert.True(Vector3.Dot(camera.transform.forward, car.transform.forward) < -0.9f);
 			Press(play, "Camera Pos", 2);
 			Assert.Null(camera.transform.parent);
 			Assert.Equal(0.03f, camera.camera.nearClipPlane);
@@ -223,6 +226,21 @@ public class DrivingTests
 			Vehicle(car).boosting = true;
 			play.Step(100);
 			Assert.True(camera.camera.fieldOfView > 79);
+
+			// A cleared target is passed over; each new target's offsets replace the last one's.
+			GameObject truck = GameObject.Find("/Truck");
+			Vehicle(truck).camZoom = 3;
+			Vehicle(truck).camAngleChange = 5;
+			camera.target = truck.transform;
+			play.Step();
+			camera.target = null;
+			play.Step();
+			camera.target = car.transform;
+			play.Step();
+			Assert.DoesNotContain("NullReferenceException", play.Log);
+			Assert.Equal(9, camera.distance);
+			Assert.Equal(25, camera.angle);
+			Assert.Equal(-15, camera.angle2);
 		}
 	}
 

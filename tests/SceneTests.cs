@@ -22,30 +22,57 @@ public class SceneTests
 	[Fact]
 	public void WebSocketServerShakesHandsAnswersFramesAndStopsOnQuit ()
 	{
+		byte[] answer = { 0x82, 4, 1, 2, 3, 4 }, hi = { 0x81, 0x82, 1, 2, 3, 4, 'H' ^ 1, 'i' ^ 2 };
 		using (Play play = new Play())
 		{
 			play.WaitFor("Start server");
 			using (TcpClient client = new TcpClient("127.0.0.1", 1337))
 			{
-				NetworkStream stream = client.GetStream();
-				stream.ReadTimeout = 5000;
+				NetworkStream stream = Stream(client);
 				Write(stream, Encoding.UTF8.GetBytes("GET / HTTP/1.1\r\nUpgrade: websocket\r\nSec-WebSocket-Key: dGhlIHNhbXBsZSBub25jZQ==\r\n\r\n"));
 				Assert.Contains("Sec-WebSocket-Accept: s3pPLMBiTxaQ9kYGzzhZRbK+xOo=", Handshake(stream));
 				// Two masked frames in one read: "Hi" and "Yo".
 				Write(stream, new byte[] { 0x81, 0x82, 1, 2, 3, 4, 'H' ^ 1, 'i' ^ 2, 0x82, 0x82, 5, 6, 7, 8, 'Y' ^ 5, 'o' ^ 6 });
-				Assert.Equal(new byte[] { 0x82, 0x84, 0, 0, 0, 0, 1, 2, 3, 4 }, Read(stream, 10));
+				Assert.Equal(answer, Read(stream, 6));
 				Assert.Contains("Messages: 2", play.Log);
 				Assert.Contains("Message: 4869", play.Log);
 				Assert.Contains("Message: 596f", play.Log);
+				// 126 bytes "A" take the 2-byte extended length; the mask is zero.
+				byte[] frame = new byte[8 + 126];
+				frame[0] = 0x81;
+				frame[1] = 0x80 + 126;
+				frame[3] = 126;
+				for (int i = 8; i < frame.Length; i++) frame[i] = (byte)'A';
+				Write(stream, frame);
+				Assert.Equal(answer, Read(stream, 6));
+				Assert.Contains("Message: " + new string('A', 126).Replace("A", "41"), play.Log);
+				// The next client sends "Hi" and resets while it waits.
+				using (TcpClient next = new TcpClient("127.0.0.1", 1337))
+				{
+					next.LingerState = new LingerOption(true, 0);
+					Write(next.GetStream(), hi);
+				}
 				Write(stream, new byte[] { 0x88, 0x80, 0, 0, 0, 0 });
 				play.WaitFor("End Client loop");
 			}
-			// The next client is accepted.
-			using (new TcpClient("127.0.0.1", 1337)) play.WaitFor("Client connected", 2);
-			Assert.Contains("End Client loop", play.Log);
-			Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(play.Log, "Client connected").Count);
+			// Neither it nor a client that hangs up without a close frame stops the server.
+			play.WaitFor("Client connected", 2);
+			using (new TcpClient("127.0.0.1", 1337)) play.WaitFor("Client connected", 3);
+			using (TcpClient client = new TcpClient("127.0.0.1", 1337))
+			{
+				NetworkStream stream = Stream(client);
+				Write(stream, hi);
+				Assert.Equal(answer, Read(stream, 6));
+			}
 		}
 		Assert.Throws<SocketException>(() => new TcpClient("127.0.0.1", 1337));
+	}
+
+	static NetworkStream Stream (TcpClient client)
+	{
+		NetworkStream stream = client.GetStream();
+		stream.ReadTimeout = 5000;
+		return stream;
 	}
 
 	static void Write (NetworkStream stream, byte[] bytes)

@@ -25,6 +25,11 @@ public class UDP : MonoBehaviour
 	void Update()
 	{
 	}
+	// The socket goes with the component.
+	void OnDestroy()
+	{
+		if (client != null) client.Close();
+	}
 	// sendData
 	private void sendString(string message)
 	{

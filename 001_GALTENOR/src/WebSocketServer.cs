@@ -27,24 +27,30 @@ public class WebSocketServer : MonoBehaviour
 	{
 		List<byte[]> results = new List<byte[]>();
 		int ix = 0;
-		// Each frame is read as a 2-byte header plus a 4-byte mask. Decoding stops once 6 or fewer
-		// bytes remain.
+		// Each frame is read as a 2-byte header, an extended length when the header gives 126 or
+		// 127, and a 4-byte mask. Decoding stops once 6 or fewer bytes remain.
 		while (ix + 6 < bytes.Length) {
-			// Removes the mask bit. For example, 0x85 gives 5 payload bytes. A negative result or
-			// an overrun ends decoding.
+			// Removes the mask bit. For example, 0x85 gives 5 payload bytes. 126 and 127 are
+			// followed by a 2- or 8-byte big-endian length. A negative result or an overrun ends
+			// decoding.
 			int length = bytes [ix + 1] - 0x80;
-			if (length < 0 || length > bytes.Length - (ix + 6)) {
+			int head = length == 126 ? 4 : length == 127 ? 10 : 2;
+			if (head > 2) {
+				length = 0;
+				for (int k = ix + 2; k < Math.Min(ix + head, bytes.Length); k++) length = length << 8 | bytes [k];
+			}
+			if (length < 0 || length > bytes.Length - (ix + head + 4)) {
 				break;
 			}
-			byte[] mask = new byte[] { bytes [ix + 2], bytes [ix + 3], bytes [ix + 4], bytes [ix + 5] };
+			byte[] mask = new byte[] { bytes [ix + head], bytes [ix + head + 1], bytes [ix + head + 2], bytes [ix + head + 3] };
 			byte[] decoded = new byte[length];
 			for (int i = 0; i < length; i++) {
-				int j = ix + 6 + i;
+				int j = ix + head + 4 + i;
 				// The masking key repeats every 4 bytes.
 				decoded [i] = (byte) (bytes [j] ^ mask [i % 4]);
 			}
 
-			ix = ix + 6 + length;
+			ix = ix + head + 4 + length;
 			results.Add(decoded);
 		}
 		return results;
@@ -59,7 +65,13 @@ public class WebSocketServer : MonoBehaviour
 			// Only one client is served at a time. The next accept waits until handleClient
 			// returns.
 			while (true) {
-				handleClient();
+				try {
+					handleClient();
+				} catch (System.IO.IOException e) {
+					// A client lost while reading or writing ends only its own connection.
+					Debug.Log("Exception: " + e);
+					stream.Close();
+				}
 			}
 		} catch (Exception e) {
 			Debug.Log("Exception: " + e);
@@ -67,17 +79,12 @@ public class WebSocketServer : MonoBehaviour
 	}
 	
 	private void sendData(byte[] data) {
-		byte[] dataframe = new byte[2 + 4 + data.Length];
+		byte[] dataframe = new byte[2 + data.Length];
 		dataframe[0] = (byte) 0x82;
-		// The length has to fit in the single length byte. The zero mask leaves the payload
-		// unchanged.
-		dataframe[1] = (byte) (0x80 + data.Length);
-		dataframe[2] = 0x00;
-		dataframe[3] = 0x00;
-		dataframe[4] = 0x00;
-		dataframe[5] = 0x00;
+		// The length has to fit in the single length byte. A server's frames carry no mask.
+		dataframe[1] = (byte) data.Length;
 		for(int i = 0; i < data.Length; i++) {
-			dataframe[6 + i] = data[i];
+			dataframe[2 + i] = data[i];
 		}
 		
 		stream.Write(dataframe, 0 , dataframe.Length);
@@ -90,10 +97,12 @@ public class WebSocketServer : MonoBehaviour
 		stream = client.GetStream();
 		
 		while (true) {
-			// Busy-waits for data, and leaves when OnApplicationQuit requests an abort.
-			while (!stream.DataAvailable) {
+			// Busy-waits for data or for the client to hang up, and leaves when OnApplicationQuit
+			// requests an abort.
+			while (!stream.DataAvailable && !client.Client.Poll(0, SelectMode.SelectRead)) {
 				if(Thread.CurrentThread.ThreadState == System.Threading.ThreadState.AbortRequested) {
 					Debug.Log("End Thread!");
+					client.Close();
 					return;
 				}
 			}
@@ -105,8 +114,8 @@ public class WebSocketServer : MonoBehaviour
 			Debug.Log("bytes["+bytes.Length+"]="+ByteArrayToString(bytes));
 			String data = Encoding.UTF8.GetString(bytes);
 			
-			// 0x88 is a close frame.
-			if (bytes[0] == 0x88) {
+			// 0x88 is a close frame. Nothing to read means the client hung up.
+			if (bytes.Length == 0 || bytes[0] == 0x88) {
 				Debug.Log("End Client loop");
 				break;
 			} else if(new Regex("^GET").IsMatch(data)) {

@@ -71,11 +71,17 @@ public class CameraScript : MonoBehaviour {
 
 	// Use this for initialization
 	public virtual void Start () {
-		// Start is also called from Update and FixedUpdate. It does work only when target differs
-		// from target_old, so the VehicleParent offsets are added once per new target.
-		if(target != target_old){ // Update...
+		// Start is also called from Update and FixedUpdate. It does work only when target is set and
+		// differs from target_old, so the VehicleParent offsets are added once per new target, and
+		// the previous target's come off.
+		if(target != target_old && target){ // Update...
 		
 		// Target changed...
+		if(targetScript){
+			distance = initialDistance - targetScript.camZoom;
+			angle -= targetScript.camAngleChange;
+			angle2 += targetScript.camAngleChange;
+		}
 		targetScript = ((VehicleParent)(target.GetComponent(typeof(VehicleParent))));
 
 		distance += targetScript.camZoom;
@@ -330,7 +336,7 @@ public class CameraScript : MonoBehaviour {
 				  this.transform.localRotation = Quaternion.Lerp(this.transform.localRotation ,
 				   Quaternion.Euler(new Vector3(camAxis.y * -inCarAngle - targetScript.upSpeed * autoLook ,
 				    camAxis.x *  inCarAngle + targetScript.sideSpeed * autoLook + 
-				    (!lookForward || lookBackButton ? 0 : 180) , 0)) ,
+				    (!lookForward || lookBackButton ? 180 : 0) , 0)) ,
 				   0.1f * fixedDelta / Mathf.Max(0.0001f , Time.timeScale) * Mathf.Ceil(Time.timeScale));
 			}
 		}

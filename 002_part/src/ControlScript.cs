@@ -237,8 +237,8 @@ public class ControlScript : MonoBehaviour
 	public virtual void Update ()
 	{
 		// Calculates the delta-time for this frame, so that they can be compensated for later in all physics calculations (for making the game over-all appear at a near-constant speed regardless of device framerate):
-		delta = Time.deltaTime * 1000 * Time.timeScale; //Adjusted for timeScale 
-		frameDelta = Time.deltaTime * 1000;
+		delta = Time.deltaTime * 1000; //deltaTime is already adjusted for timeScale
+		frameDelta = Time.unscaledDeltaTime * 1000;
 		
 		
 		// Time scale is reset before reload because the slider's value would otherwise carry into

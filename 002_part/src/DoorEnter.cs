@@ -66,9 +66,9 @@ public class DoorEnter : MonoBehaviour {
 		if(player.activeSelf){
 			player.transform.position = car.transform.position + car.transform.right * -2;
 			MouseMovement mouseUseScript = ((MouseMovement)(player.GetComponent(typeof(MouseMovement))));
-			Quaternion newRot = player.transform.rotation;
-			newRot.y = car.transform.rotation.y;
-			player.transform.rotation = newRot;
+			Vector3 newRot = player.transform.eulerAngles;
+			newRot.y = car.transform.eulerAngles.y;
+			player.transform.eulerAngles = newRot;
 			// The look angles are taken from the car, so MouseMovement starts aimed the way the
 			// car points and does not snap back to old angles.
 			if(mouseUseScript){

@@ -42,8 +42,9 @@ namespace UnityEngine
 		public static bool Frame (float deltaTime)
 		{
 			frame++;
-			Time.deltaTime = deltaTime;
-			Time.time += deltaTime * Time.timeScale;
+			Time.unscaledDeltaTime = deltaTime;
+			Time.deltaTime = deltaTime * Time.timeScale;
+			Time.time += Time.deltaTime;
 			screen.Clear();
 			foreach (MonoBehaviour b in Live(false)) if (!b.started) { b.started = true; Send(b, "Start"); }
 			foreach (MonoBehaviour b in Live(false)) Send(b, "FixedUpdate");
@@ -188,8 +189,9 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		// deltaTime is the frame's own time; time advances by deltaTime * timeScale.
-		public static float deltaTime, time, timeScale = 1, fixedDeltaTime = 0.02f;
+		// unscaledDeltaTime is the frame's own time; deltaTime, and time with it, advance by that
+		// times timeScale.
+		public static float deltaTime, unscaledDeltaTime, time, timeScale = 1, fixedDeltaTime = 0.02f;
 	}
 
 	public static class Application
