@@ -49,8 +49,7 @@ public class DrivingTests
 			Click(play, "Quality: " + (quality != 0 ? "High" : "Low"));
 			Assert.Equal(quality != 0 ? 0 : 1, QualitySettings.GetQualityLevel());
 			play.WaitFor("Start server");
-			GUI.clicked = "Leave Game";
-			Assert.False(play.Step());
+			play.Quit(() => { GUI.clicked = "Leave Game"; Assert.False(play.Step()); });
 		}
 	}
 
@@ -284,8 +283,8 @@ public class DrivingTests
 			Assert.NotNull(GameObject.Find("/GameLogic"));
 			// The old scene's server outlives the reload, as in Unity, so the new one cannot listen.
 			play.Step();
-			play.WaitFor("^Exception: ");
-			typeof(WebSocketServer).GetMethod("OnApplicationQuit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, null);
+			play.WaitFor("Address already in use");
+			play.Quit(() => typeof(WebSocketServer).GetMethod("OnApplicationQuit", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(server, null));
 		}
 	}
 

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
@@ -57,26 +58,53 @@ public class Play : IDisposable
 		while (!done() && watch.ElapsedMilliseconds < 10000) Thread.Sleep(10);
 	}
 
-	static bool PortFree ()
+	static T Field<T> (object owner, string name)
+	{
+		return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+	}
+
+	static TcpClient Connect ()
 	{
 		try
 		{
-			new TcpClient("127.0.0.1", 1337).Close();
-			return false;
+			return new TcpClient("127.0.0.1", 1337);
 		}
 		catch (SocketException)
 		{
-			return true;
+			return null;
 		}
+	}
+
+	static bool PortFree ()
+	{
+		TcpClient client = Connect();
+		if (client != null) client.Close();
+		return client == null;
+	}
+
+	/// <summary>
+	/// Runs a quit while a client keeps the server thread serving, out of its blocking accept: on
+	/// Mono, aborting a thread that the closing listener has just woken can crash the runtime.
+	/// Then waits until the port is free for the next test, as Mono closes the listener on the
+	/// server thread's time.
+	/// </summary>
+	public void Quit (Action quit)
+	{
+		int served = Regex.Matches(Log, "^Client connected", RegexOptions.Multiline).Count;
+		using (TcpClient client = Connect())
+		{
+			if (client != null) WaitFor("^Client connected", served + 1);
+			quit();
+		}
+		Until(PortFree);
 	}
 
 	public void Dispose ()
 	{
-		// The server's thread has to be listening, or have failed, before a quit can stop it.
-		WaitFor("^(Start server|Exception: )");
-		Application.Quit();
-		Engine.Frame(0.02f);
-		// Mono closes the listener on the server thread's time; the next test needs the port.
-		Until(PortFree);
+		// The scene's server thread has to be listening, or have failed, before a quit can stop it.
+		// Its state is asked, as an older thread's last lines may come late into this log.
+		WebSocketServer server = Get<WebSocketServer>("/Network");
+		Until(() => !Field<Thread>(server, "oThread").IsAlive || Field<TcpListener>(server, "server") != null && Field<TcpListener>(server, "server").Server.IsBound);
+		Quit(() => { Application.Quit(); Engine.Frame(0.02f); });
 	}
 }
