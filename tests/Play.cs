@@ -104,7 +104,11 @@ public class Play : IDisposable
 		// The scene's server thread has to be listening, or have failed, before a quit can stop it.
 		// Its state is asked, as an older thread's last lines may come late into this log.
 		WebSocketServer server = Get<WebSocketServer>("/Network");
-		Until(() => !Field<Thread>(server, "oThread").IsAlive || Field<TcpListener>(server, "server") != null && Field<TcpListener>(server, "server").Server.IsBound);
+		Until(() =>
+		{
+			TcpListener listener = Field<TcpListener>(server, "server");
+			return !Field<Thread>(server, "oThread").IsAlive || listener != null && listener.Server.IsBound;
+		});
 		Quit(() => { Application.Quit(); Engine.Frame(0.02f); });
 	}
 }
