@@ -1,4 +1,7 @@
-using UnityEngine;using Boo.Lang.Runtime;using System;[Serializable]
+using UnityEngine;
+using System;
+
+[Serializable]
 public class ScreenLayout : MonoBehaviour
 {
 	/// <summary>
