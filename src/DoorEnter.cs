@@ -39,13 +39,12 @@ public class DoorEnter : MonoBehaviour {
 		
 		if(enter){
 			GameObject cameraCarObject = ControlScript.cameraCar.gameObject;
-			Camera cameraCarritoCamera = ((Camera)(cameraCarObject.GetComponent(typeof(Camera))));
-			cameraCarritoCamera.enabled=enter;
+			Camera carCamera = ((Camera)(cameraCarObject.GetComponent(typeof(Camera))));
+			carCamera.enabled=enter;
 			CameraScript cameraScript = ((CameraScript)(cameraCarObject.GetComponent(typeof(CameraScript))));
 			cameraScript.enabled = enter;
 			cameraScript.target = car.transform;
-			Component cameraPlayerComponent = ControlScript.cameraPlayer.GetComponent(typeof(Camera));
-			((Camera)(cameraPlayerComponent)).enabled = false;
+			((Camera)(ControlScript.cameraPlayer.GetComponent(typeof(Camera)))).enabled = false;
 		}
 		
 		// The player object is hidden while driving. On exit it becomes active again, which is
@@ -65,15 +64,15 @@ public class DoorEnter : MonoBehaviour {
 		// Runs only on exit. The player is placed 2 units to the car's left (right * -2).
 		if(player.activeSelf){
 			player.transform.position = car.transform.position + car.transform.right * -2;
-			MouseMovement mouseUseScript = ((MouseMovement)(player.GetComponent(typeof(MouseMovement))));
+			MouseMovement mouseMovement = ((MouseMovement)(player.GetComponent(typeof(MouseMovement))));
 			Vector3 newRot = player.transform.eulerAngles;
 			newRot.y = car.transform.eulerAngles.y;
 			player.transform.eulerAngles = newRot;
 			// The look angles are taken from the car, so MouseMovement starts aimed the way the
 			// car points and does not snap back to old angles.
-			if(mouseUseScript){
-				mouseUseScript.xRotation = car.transform.rotation.eulerAngles.x;
-				mouseUseScript.yRotation = car.transform.rotation.eulerAngles.y;
+			if(mouseMovement){
+				mouseMovement.xRotation = car.transform.rotation.eulerAngles.x;
+				mouseMovement.yRotation = car.transform.rotation.eulerAngles.y;
 			}
 		}
 		
@@ -116,7 +115,6 @@ public class DoorEnter : MonoBehaviour {
 		if(other.gameObject.tag != "Player"){
 			yield break; 
 		}
-		Component script = ((Component)(this.transform.GetComponent("DonePlayerMovement")));
 		while (true){
 			if(!other.bounds.Intersects(this.collider.bounds)){
 				break;

@@ -154,7 +154,6 @@ namespace UnityEngine
 		public Collider collider { get { return (Collider)GetComponent(typeof(Collider)); } }
 		public GUIText guiText { get { return (GUIText)GetComponent(typeof(GUIText)); } }
 		public Component GetComponent (Type type) { return gameObject.GetComponent(type); }
-		public Component GetComponent (string type) { return gameObject.components.Find(c => c.GetType().Name == type); }
 	}
 
 	public class Transform : Component
