@@ -117,7 +117,7 @@ public class ControlScript : MonoBehaviour
 		if (audListen) Destroy(audListen);
 		if (ControlScript.ego != ego_)
 		{
-			if (ControlScript.ego) Destroy((AudioListener)ControlScript.ego.GetComponent(typeof(AudioListener)));
+			if (ControlScript.ego) Destroy(ControlScript.ego.GetComponent(typeof(AudioListener)));
 			ego_.AddComponent(typeof(AudioListener));
 		}
 		ControlScript.ego = ego_;
@@ -183,7 +183,7 @@ public class ControlScript : MonoBehaviour
 	{
 		// Casting infinity to int gives an implementation-defined value, so the resulting frame
 		// cap depends on the platform.
-		float resolutionHigh = float.PositiveInfinity;
+		float maxFrameRate = float.PositiveInfinity;
 		
 		accelAxisStatic = accelAxis;
 		gasAxisStatic = gasAxis;
@@ -219,7 +219,7 @@ public class ControlScript : MonoBehaviour
 		if (cameraCar) camScript = (CameraScript)cameraCar.GetComponent(typeof(CameraScript));
 		if (hud) hudScript = (HUDScript)hud.GetComponent(typeof(HUDScript));
 		
-		Application.targetFrameRate = (int)resolutionHigh;
+		Application.targetFrameRate = (int)maxFrameRate;
 		
 		
 		// Runtime holds spawned vehicles and particles under one parent so they stay together in
@@ -337,7 +337,7 @@ public class ControlScript : MonoBehaviour
 			vehicle = vehicles[i];
 			if (GUI.Button(ScreenLayout.QuakeRect(150,40+i*22,160,20), vehicle.name)) 
 			{
-				newVehicle = (GameObject)Instantiate(vehicle, vehicleSpawn.transform.position, vehicleSpawn.transform.transform.rotation);
+				newVehicle = (GameObject)Instantiate(vehicle, vehicleSpawn.position, vehicleSpawn.rotation);
 				// The clone's own listener is removed so it does not clash with the one SetEgo
 				// manages.
 				AudioListener childAudioListener = (AudioListener)newVehicle.GetComponent(typeof(AudioListener));
