@@ -10,10 +10,7 @@ public class ScreenLayout : MonoBehaviour
 	/// </summary>
 	static public Vector2 NormalViewPos (Vector2 pos)
 	{
-		Vector2 vec;
-		vec = new Vector2(pos.x * Screen.width, pos.y * Screen.height);
-		
-		return vec;
+		return new Vector2(pos.x * Screen.width, pos.y * Screen.height);
 	}
 	
 	
@@ -23,10 +20,10 @@ public class ScreenLayout : MonoBehaviour
 	/// </summary>
 	static public Rect QuakeRect (float left, float top, float width, float height)
 	{
-		float scaleAxis1 = Screen.width / 640f;
-		float scaleAxis2 = Screen.height / 480f;
+		float scaleX = Screen.width / 640f;
+		float scaleY = Screen.height / 480f;
 		
-		return new Rect(left * scaleAxis1, top * scaleAxis2, width * scaleAxis1, height * scaleAxis2);
+		return new Rect(left * scaleX, top * scaleY, width * scaleX, height * scaleY);
 	}
 	
 	

@@ -134,8 +134,7 @@ public class WebSocketServer : MonoBehaviour
 				stream.Write(response, 0, response.Length);
 				Debug.Log("GET: "+data);
 			} else if(bytes[0] == 0x81 || bytes[0] == 0x82) {
-				List<byte[]> msgs = null;
-				msgs = decodeWebsocketFrame(bytes);
+				List<byte[]> msgs = decodeWebsocketFrame(bytes);
 				Debug.Log("Messages: " + msgs.Count);
 				foreach (byte[] msg in msgs) {
 					Debug.Log("Message: " + ByteArrayToString(msg));
