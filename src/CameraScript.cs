@@ -302,24 +302,24 @@ public class CameraScript : MonoBehaviour {
 
 				RaycastHit hit = new RaycastHit();
 				// Lower
-				float distance = Mathf.Infinity; // Default
+				float groundDistance = Mathf.Infinity; // Default
 				// Casts down up to 3 units, only while locked. Ground closer than 3 pushes the
-				// camera away by 3 - distance along normalAverage: ground at 1 gives a push of 2.
+				// camera away by 3 - groundDistance along normalAverage: ground at 1 gives a push of 2.
 				// Misses and "Spikes" count as 3, which means no push.
 				if(Physics.Raycast(this.transform.position , -upDirectionLerpless , out hit , 3) && locked ) 
 				  {
 				  // No spikes
-				 	if(hit.collider.tag != "Spikes") distance = hit.distance; else distance = 3;
+				 	if(hit.collider.tag != "Spikes") groundDistance = hit.distance; else groundDistance = 3;
 				  }
-				  else distance = 3;
+				  else groundDistance = 3;
 				// Each axis blends toward follower4 at a factor clamped to [0.1, 1]. X uses a
 				// tenth of the Y and Z rate.
-				this.transform.position = follower4.TransformPoint(new Vector3(Mathf.Lerp(follower4.InverseTransformPoint(this.transform.position  + targetScript.normalAverage * Mathf.Max(0 , Mathf.Min(3 , 3 - distance))).x , follower4.localPosition.x , Mathf.Max(0.1f , Mathf.Min(1 , 0.001f * moveLerp * moveLerp2 * targetScript.velMag * fixedDelta  ) ) ),
-				Mathf.Lerp(follower4.InverseTransformPoint(this.transform.position  + targetScript.normalAverage * Mathf.Max(0 , Mathf.Min(3 , 3 - distance))).y , follower4.localPosition.y , Mathf.Max(0.1f , Mathf.Min(1 , 0.01f * moveLerp * moveLerp2 * targetScript.velMag  * fixedDelta) ) ),
-				Mathf.Lerp(follower4.InverseTransformPoint(this.transform.position  + targetScript.normalAverage * Mathf.Max(0 , Mathf.Min(3 , 3 - distance))).z , follower4.localPosition.z , Mathf.Max(0.1f , Mathf.Min(1 , 0.01f * moveLerp * targetScript.velMag* fixedDelta) ) ) ));
+				this.transform.position = follower4.TransformPoint(new Vector3(Mathf.Lerp(follower4.InverseTransformPoint(this.transform.position  + targetScript.normalAverage * Mathf.Max(0 , Mathf.Min(3 , 3 - groundDistance))).x , follower4.localPosition.x , Mathf.Max(0.1f , Mathf.Min(1 , 0.001f * moveLerp * moveLerp2 * targetScript.velMag * fixedDelta  ) ) ),
+				Mathf.Lerp(follower4.InverseTransformPoint(this.transform.position  + targetScript.normalAverage * Mathf.Max(0 , Mathf.Min(3 , 3 - groundDistance))).y , follower4.localPosition.y , Mathf.Max(0.1f , Mathf.Min(1 , 0.01f * moveLerp * moveLerp2 * targetScript.velMag  * fixedDelta) ) ),
+				Mathf.Lerp(follower4.InverseTransformPoint(this.transform.position  + targetScript.normalAverage * Mathf.Max(0 , Mathf.Min(3 , 3 - groundDistance))).z , follower4.localPosition.z , Mathf.Max(0.1f , Mathf.Min(1 , 0.01f * moveLerp * targetScript.velMag* fixedDelta) ) ) ));
 				
 				this.transform.localRotation = Quaternion.Lerp(this.transform.rotation , 
-				Quaternion.LookRotation(follower4.forward + (target.position - this.transform.position) * Mathf.Max(0 , Mathf.Min(3 , 3 - distance)) * (mode && camAxis.y != 0 ? 0 : 0.5f) , upDirection) , moveLerp2 *  Mathf.Max(0.1f , Mathf.Min(1 , 0.001f * targetScript.velMag* fixedDelta) ) );
+				Quaternion.LookRotation(follower4.forward + (target.position - this.transform.position) * Mathf.Max(0 , Mathf.Min(3 , 3 - groundDistance)) * (mode && camAxis.y != 0 ? 0 : 0.5f) , upDirection) , moveLerp2 *  Mathf.Max(0.1f , Mathf.Min(1 , 0.001f * targetScript.velMag* fixedDelta) ) );
 			} else {
 				follower.gameObject.SetActive(false);
 				follower2.gameObject.SetActive(false);
