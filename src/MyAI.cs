@@ -21,26 +21,26 @@ public class MyAI : MonoBehaviour
 		print("Cellsize: " + rig.NavMesh.CellSize);
 		
 		// Graphen abfragen für Ziel- und Startpunkt
-		List<RAINNavigationGraph> path1 = NavigationManager.Instance.GraphForPoint(obj_goto.transform.position, 1.0f, NavigationManager.GraphType.NAVMESH, null);
-		List<RAINNavigationGraph> path2 = NavigationManager.Instance.GraphForPoint(transform.position, 1.0f, NavigationManager.GraphType.NAVMESH, null);
+		List<RAINNavigationGraph> goalGraphs = NavigationManager.Instance.GraphForPoint(obj_goto.transform.position, 1.0f, NavigationManager.GraphType.NAVMESH, null);
+		List<RAINNavigationGraph> startGraphs = NavigationManager.Instance.GraphForPoint(transform.position, 1.0f, NavigationManager.GraphType.NAVMESH, null);
 	
 		// gib aus welchen Pfad er gefunden hat.
-		print("list1.Count: " + path1.Count);
-		print("list2.Count: " + path2.Count);
-		print("list1[0]: " + path1[0]);
-		print("list2[0]: " + path2[0]);
+		print("list1.Count: " + goalGraphs.Count);
+		print("list2.Count: " + startGraphs.Count);
+		print("list1[0]: " + goalGraphs[0]);
+		print("list2[0]: " + startGraphs[0]);
 		// The casts need the graphs to be navmesh graphs, which the NAVMESH filter asks for.
-		NavMeshPathGraph nmp1 = (NavMeshPathGraph)path1[0];
-		NavMeshPathGraph nmp2 = (NavMeshPathGraph)path2[0];
-		print("GraphName: " + nmp1.graphName);
+		NavMeshPathGraph goalGraph = (NavMeshPathGraph)goalGraphs[0];
+		NavMeshPathGraph startGraph = (NavMeshPathGraph)startGraphs[0];
+		print("GraphName: " + goalGraph.graphName);
 		
 		// manuell nochmal registrieren..
 		rig.NavMesh.RegisterNavigationGraph();
 		
 		// hole Pfad von Startpunkt bis Zielpunkt
-		List<RAINNavigationGraph> list3 = NavigationManager.Instance.GraphsForPoints(this.transform.position , obj_goto.transform.position, 1.0f, NavigationManager.GraphType.NAVMESH, null);
-		print("Path cuont: " + list3.Count);
-		NavMeshPathGraph nmp3 = (NavMeshPathGraph)list3[0];
+		List<RAINNavigationGraph> pathGraphs = NavigationManager.Instance.GraphsForPoints(this.transform.position , obj_goto.transform.position, 1.0f, NavigationManager.GraphType.NAVMESH, null);
+		print("Path cuont: " + pathGraphs.Count);
+		NavMeshPathGraph pathGraph = (NavMeshPathGraph)pathGraphs[0];
 	}
 	
 
