@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Jobs 9 to 15: the menu, spawning, doors, the chase camera, frame housekeeping and the HUD.
+// The menu, spawning, doors, the chase camera, frame housekeeping and the HUD.
 public class DrivingTests
 {
 	static void Click (Play play, string text)

@@ -4,7 +4,7 @@ using System.Text;
 using UnityEngine;
 using Xunit;
 
-// Jobs 2 to 7: the scene's own scripts, on the example's scene.
+// The scene's own scripts, on the example's scene.
 public class SceneTests
 {
 	[Fact]
