@@ -300,7 +300,7 @@ public class CameraScript : MonoBehaviour {
 					follower2.localEulerAngles = followerAngles;
 				}
 
-				RaycastHit hit = new RaycastHit();
+				RaycastHit hit;
 				// Lower
 				float groundDistance = Mathf.Infinity; // Default
 				// Casts down up to 3 units, only while locked. Ground closer than 3 pushes the
@@ -350,7 +350,7 @@ public class CameraScript : MonoBehaviour {
 			ray.direction = this.transform.position - target.position;
 			// Do not hit youself...!
 			if(ray.direction == Vector3.zero) return;
-			RaycastHit hit = new RaycastHit();
+			RaycastHit hit;
 			// If this trigger's collider lies between the car and the camera, the camera moves to
 			// the hit point so the obstacle does not block the view. The car's own child colliders
 			// are ignored.

@@ -11,7 +11,7 @@ public class MeshPlane : MonoBehaviour {
 		newMesh.AddComponent(typeof(MeshRenderer));
 		 
 		Vector3[] vertices = new Vector3[4];
-		int[] triangleIndices = new int[6];
+		int[] triangleIndices;
 		
 		vertices[0] = new Vector3(0, 0, 0);
 		vertices[1] = new Vector3(0, 0, 1);
